@@ -84,7 +84,7 @@ namespace Thirdpartyapp_launcher.LogHelper
 
                 // Debugger keeps the existing Trace listeners, so output goes to whatever is
                 // already registered. isForceOutputLog stays false, which means Write prints
-                // nothing until SetForceOutput(true) is called.
+                // only in a DEBUG build until SetForceOutput(true) is called.
                 case LogDest.Debugger:
                     {
                         isInitialized = true;
@@ -105,8 +105,8 @@ namespace Thirdpartyapp_launcher.LogHelper
                         break;
                     }
 
-                // Console also leaves isForceOutputLog false, so InternalWrite drops every entry
-                // until forcing is switched on.
+                // Console also leaves isForceOutputLog false, so InternalWrite writes entries
+                // only in a DEBUG build until forcing is switched on.
                 case LogDest.Console:
                     {
                         Trace.Listeners.Clear();
@@ -309,14 +309,15 @@ namespace Thirdpartyapp_launcher.LogHelper
         /// <param name="args"></param>
         private static void InternalWrite(string format, params object[] args)
         {
-            // When isForceOutputLog is false, the entry is silently discarded. All public write
-            // methods end up here.
+            // When isForceOutputLog is false, the entry is written in a DEBUG build only. All
+            // public write methods end up here.
             if (isForceOutputLog)
             {
                 WriteForce(format, args);
             }
             else
             {
+                WriteDebug(format, args);
             }
         }
 
