@@ -478,6 +478,14 @@ namespace Thirdpartyapp_launcher.LogHelper
         /// <param name="obj"></param>
         public static void WriteObject(object obj)
         {
+            if (obj == null)
+                return;
+
+            foreach (PropertyInfo property in obj.GetType().GetProperties())
+            {
+                if (property.GetIndexParameters().Length == 0)
+                    Write2(property.Name, property.GetValue(obj, null), "{0} = {1}");
+            }
         }
 
         /// <summary>
