@@ -110,7 +110,12 @@ namespace Tests
                 Trace.Listeners.Clear();
             }
             Assert.Equal("started 1" + Environment.NewLine, console.ToString());
+            // Unforced entries are written in a DEBUG build only: the tests run in Debug and Release.
+#if DEBUG
             Assert.Equal("unforced" + Environment.NewLine + "forced" + Environment.NewLine, existing.ToString());
+#else
+            Assert.Equal("forced" + Environment.NewLine, existing.ToString());
+#endif
         }
 
         [Fact]

@@ -105,8 +105,8 @@ namespace Thirdpartyapp_launcher.LogHelper
                         break;
                     }
 
-                // Console also leaves isForceOutputLog false, so InternalWrite writes entries
-                // only in a DEBUG build until forcing is switched on.
+                // Console, like a file destination, turns on isForceOutputLog, so entries are
+                // written in every build.
                 case LogDest.Console:
                     {
                         Trace.Listeners.Clear();
@@ -115,6 +115,7 @@ namespace Thirdpartyapp_launcher.LogHelper
 
                         isInitialized = true;
                         needOutputLog = true;
+                        isForceOutputLog = true;
                         return;
                     }
 
@@ -184,7 +185,7 @@ namespace Thirdpartyapp_launcher.LogHelper
                 Trace.Write(ex);
             }
 
-            // Only a file destination turns on isForceOutputLog automatically; this is what lets
+            // A file destination, like Console, turns on isForceOutputLog; this is what lets
             // Write reach WriteForce.
             needOutputLog = true;
             isInitialized = true;
