@@ -42,6 +42,11 @@ namespace Thirdpartyapp_launcher.LogHelper
         static bool isWithDateTime = false;
 
         /// <summary>
+        /// 输出到文件的listener，UnInit时关闭
+        /// </summary>
+        static TextWriterTraceListener textListener = null;
+
+        /// <summary>
         /// 输出log的方式 
         /// </summary>
         public enum LogDest
@@ -175,7 +180,6 @@ namespace Thirdpartyapp_launcher.LogHelper
                 FileStream fs = File.Open(logPath, logDest == LogDest.File ? FileMode.Create : FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
                 
                 //将TextWriterTraceListener加入到Listeners集合以监听输出 
-                TextWriterTraceListener textListener;
                 textListener = new TextWriterTraceListener(fs);
                 Console.WriteLine("text : {0}", textListener);
                 Trace.Listeners.Add(textListener);
@@ -197,9 +201,16 @@ namespace Thirdpartyapp_launcher.LogHelper
         /// </summary> 
         public static void UnInit()
         {
-            // UnInit flushes pending output but leaves the listeners and the open file stream
-            // registered. The next Init clears them for every destination except Debugger.
+            // UnInit flushes pending output, then removes and closes the file listener, which
+            // releases the log file. Other listeners stay registered; the next Init clears them for
+            // every destination except Debugger.
             Trace.Flush();
+            if (textListener != null)
+            {
+                Trace.Listeners.Remove(textListener);
+                textListener.Close();
+                textListener = null;
+            }
             needOutputLog = false;
             isInitialized = false;
             isForceOutputLog = false;
