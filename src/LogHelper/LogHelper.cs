@@ -144,8 +144,8 @@ namespace Thirdpartyapp_launcher.LogHelper
             if (chars.Any(o => Path.GetInvalidPathChars().Contains(o)))
                 return;
 
-            char[] strName = Path.GetFileName(logPath).ToCharArray();
-            if (strName.Any(o => Path.GetInvalidFileNameChars().Contains(o)))
+            char[] fileNameChars = Path.GetFileName(logPath).ToCharArray();
+            if (fileNameChars.Any(o => Path.GetInvalidFileNameChars().Contains(o)))
                 return;
             #endregion
 
@@ -602,8 +602,7 @@ namespace Thirdpartyapp_launcher.LogHelper
             {
                 System.Diagnostics.StackFrame stackFrame = stackTrace.GetFrame(i);
                 System.Reflection.MethodBase methodBase = stackFrame.GetMethod();
-                System.Type logType = methodBase.DeclaringType;
-                if (logType != typeof(LogHelper))
+                if (methodBase.DeclaringType != typeof(LogHelper))
                 {
                     returnValue = methodBase.DeclaringType.FullName + "." + methodBase.Name;
                     break;
@@ -630,8 +629,7 @@ namespace Thirdpartyapp_launcher.LogHelper
             {
                 System.Diagnostics.StackFrame stackFrame = stackTrace.GetFrame(i);
                 System.Reflection.MethodBase methodBase = stackFrame.GetMethod();
-                System.Type logType = methodBase.DeclaringType;
-                if (logType != typeof(LogHelper))
+                if (methodBase.DeclaringType != typeof(LogHelper))
                 {
                     sb.AppendFormat("{0}", stackFrame.GetFileName());
                     sb.AppendFormat("({0}) ", stackFrame.GetFileLineNumber());
